@@ -63,8 +63,9 @@ namespace PRN0N1117.Tests
         [Fact]
         public void Start_RaisesCardReceivedOnlyForCardsInTheList()
         {
-            Card.Copy(Database.Create(Path.Combine(this.Folder, "source.mdb")), new List<string> { "0000001234" });
-            this.Sdk.Upload(Path.Combine(this.Folder, "source.mdb"));
+            string source = Database.Create(Path.Combine(this.Folder, "source.mdb"));
+            Card.Copy(source, new List<string> { "0000001234" });
+            this.Sdk.Upload(source);
             this.Sdk.Load();
             ConcurrentQueue<string> received = new ConcurrentQueue<string>();
             this.Sdk.CardReceived += (sender, e) => received.Enqueue(e.Number);
