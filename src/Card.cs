@@ -14,8 +14,7 @@ namespace PRN0N1117
     {
         /// <summary>
         /// If Destination does not exist yet, the whole Source file is copied; otherwise every card
-        /// read from Source is inserted into Destination. Always returns true, even when the
-        /// inserts fail.
+        /// read from Source is inserted into Destination. Returns false when the inserts fail.
         /// </summary>
         public static bool Copy(string Destination, string Source)
         {
@@ -37,15 +36,14 @@ namespace PRN0N1117
                     // value cannot contain a quote character.
                     list2.Add("INSERT INTO Cards VALUES ('" + Card.Base64Encode(list[i]) + "')");
                 }
-                Card.ExecuteNoneQuery(Destination, list2);
-                result = true;
+                result = Card.ExecuteNoneQuery(Destination, list2);
             }
             return result;
         }
 
         /// <summary>
-        /// Inserts the given card numbers into Destination. A null list inserts nothing. The result
-        /// of ExecuteNoneQuery is ignored and true is always returned.
+        /// Inserts the given card numbers into Destination. A null list inserts nothing. Returns
+        /// false when the inserts fail.
         /// </summary>
         public static bool Copy(string Destination, List<string> Cards)
         {
@@ -54,8 +52,7 @@ namespace PRN0N1117
             {
                 list.Add("INSERT INTO Cards VALUES ('" + Card.Base64Encode(Cards[i]) + "')");
             }
-            Card.ExecuteNoneQuery(Destination, list);
-            return true;
+            return Card.ExecuteNoneQuery(Destination, list);
         }
 
         /// <summary>

@@ -53,6 +53,14 @@ namespace PRN0N1117.Tests
         }
 
         [Fact]
+        public void Copy_ReportsFalseWhenNothingCouldBeWritten()
+        {
+            Assert.False(Card.Copy(this.PathOf("missing.mdb"), new List<string> { "0000000001" }));
+            SDK sdk = new SDK("unused", 9600, 0, this.PathOf("cards.mdb"));
+            Assert.False(sdk.Upload(this.PathOf("source.mdb")));
+        }
+
+        [Fact]
         public void Load_GivesNullForMissingOrEmptyDatabase()
         {
             Assert.Null(Database.Load(this.PathOf("missing.mdb")));
