@@ -100,10 +100,16 @@ namespace PRN0N1117.Threading
         }
 
         /// <summary>
-        /// A second Start while running only resumes it from a Pause.
+        /// A second Start while running only resumes it from a Pause. After a Stop, it waits for the
+        /// thread to end and then begins a new one.
         /// </summary>
         public void Start()
         {
+            Thread thread = this.Thread;
+            if (thread != null && this.Stoped && thread != Thread.CurrentThread)
+            {
+                thread.Join();
+            }
             if (this.Thread == null)
             {
                 this.Thread = new Thread(this.Run);
@@ -135,9 +141,7 @@ namespace PRN0N1117.Threading
             }
             Stopwatch stopwatch = new Stopwatch();
             stopwatch.Start();
-            // The elapsed time is taken modulo 10000, so a wait of 10000 ms or more never ends
-            // until Stop is called. Shorter waits end normally.
-            while (this.Delay > 0 && !this.Stoped && stopwatch.Elapsed.TotalMilliseconds % 10000.0 < (double)this.Delay)
+            while (this.Delay > 0 && !this.Stoped && stopwatch.Elapsed.TotalMilliseconds < (double)this.Delay)
             {
                 Thread.Sleep(1);
             }
@@ -159,7 +163,7 @@ namespace PRN0N1117.Threading
                     }
                     stopwatch.Reset();
                     stopwatch.Start();
-                    while (this.Interval > 0 && !this.Stoped && stopwatch.Elapsed.TotalMilliseconds % 10000.0 < (double)this.Interval)
+                    while (this.Interval > 0 && !this.Stoped && stopwatch.Elapsed.TotalMilliseconds < (double)this.Interval)
                     {
                         Thread.Sleep(1);
                     }
