@@ -67,8 +67,7 @@ namespace PRN0N1117
         }
 
         /// <summary>
-        /// Both timer threads use this list with no lock: Timer2 adds to it while Timer1 removes
-        /// from it.
+        /// Timer2 and Open add to this list while Timer1 removes from it, each under a lock on it.
         /// </summary>
         private List<Statment> Statments
         {
@@ -127,18 +126,20 @@ namespace PRN0N1117
         }
 
         /// <summary>
-        /// Stop only sets a flag. Each timer thread ends after its current wait, and Finished then
-        /// clears the reference so Start can create a new one.
+        /// Stop only sets a flag and lets the timers go, so Start can create new ones at once. Each
+        /// old timer thread ends after its current wait.
         /// </summary>
         public void Stop()
         {
             if (this.Timer1 != null)
             {
                 this.Timer1.Stop();
+                this.Timer1 = null;
             }
             if (this.Timer2 != null)
             {
                 this.Timer2.Stop();
+                this.Timer2 = null;
             }
         }
 
@@ -150,17 +151,27 @@ namespace PRN0N1117
             Statment statment = new Statment("OPEN");
             statment.Add("RELAY", Relay);
             statment.Add("DELAY", Delay);
-            this.Statments.Add(statment);
+            lock (this.Statments)
+            {
+                this.Statments.Add(statment);
+            }
         }
 
         private void Timer1_Tick(object sender, Threading.TimerEventArgs e)
         {
             if (this.Statments.Count > 0)
             {
-                Statment statment = this.Statments[0];
+                Statment statment = null;
                 // The statement is removed before it runs, so a failing statement is never
                 // retried.
-                this.Statments.RemoveAt(0);
+                lock (this.Statments)
+                {
+                    if (this.Statments.Count > 0)
+                    {
+                        statment = this.Statments[0];
+                        this.Statments.RemoveAt(0);
+                    }
+                }
                 if (statment != null)
                 {
                     if (statment.Name == "UPLOAD")
@@ -197,7 +208,10 @@ namespace PRN0N1117
                     // is dropped, including pending relay requests, so it does not keep growing.
                     if (this.ErrorCount == 10)
                     {
-                        this.Statments.Clear();
+                        lock (this.Statments)
+                        {
+                            this.Statments.Clear();
+                        }
                         this.ErrorCount = 0;
                     }
                 }
@@ -206,17 +220,26 @@ namespace PRN0N1117
 
         private void Timer1_Finished(object sender, EventArgs e)
         {
-            this.Timer1 = null;
+            if (this.Timer1 == sender)
+            {
+                this.Timer1 = null;
+            }
         }
 
         private void Timer2_Tick(object sender, Threading.TimerEventArgs e)
         {
-            this.Statments.Add(new Statment("UPLOAD"));
+            lock (this.Statments)
+            {
+                this.Statments.Add(new Statment("UPLOAD"));
+            }
         }
 
         private void Timer2_Finished(object sender, EventArgs e)
         {
-            this.Timer2 = null;
+            if (this.Timer2 == sender)
+            {
+                this.Timer2 = null;
+            }
         }
     }
 }

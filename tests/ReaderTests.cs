@@ -89,5 +89,21 @@ namespace PRN0N1117.Tests
                 }
             }));
         }
+
+        [Fact]
+        public void Start_RightAfterStop_PollsAgain()
+        {
+            this.Sdk.Start();
+            this.Sdk.Stop();
+            this.Sdk.Start();
+            this.Sdk.Open(2, 100);
+            Assert.True(ReaderTests.Within(8000, () =>
+            {
+                lock (this.Output)
+                {
+                    return this.Printed.ToString().Contains("relay 2 open for 100 ms");
+                }
+            }));
+        }
     }
 }
