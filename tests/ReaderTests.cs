@@ -60,6 +60,17 @@ namespace PRN0N1117.Tests
             return true;
         }
 
+        private bool ReaderPrints(string Line)
+        {
+            return ReaderTests.Within(8000, () =>
+            {
+                lock (this.Output)
+                {
+                    return this.Printed.ToString().Contains(Line);
+                }
+            });
+        }
+
         [Fact]
         public void Start_RaisesCardReceivedOnlyForCardsInTheList()
         {
@@ -81,13 +92,7 @@ namespace PRN0N1117.Tests
         {
             this.Sdk.Open(1, 300);
             this.Sdk.Start();
-            Assert.True(ReaderTests.Within(8000, () =>
-            {
-                lock (this.Output)
-                {
-                    return this.Printed.ToString().Contains("relay 1 open for 300 ms");
-                }
-            }));
+            Assert.True(this.ReaderPrints("relay 1 open for 300 ms"));
         }
 
         [Fact]
@@ -97,13 +102,7 @@ namespace PRN0N1117.Tests
             this.Sdk.Stop();
             this.Sdk.Start();
             this.Sdk.Open(2, 100);
-            Assert.True(ReaderTests.Within(8000, () =>
-            {
-                lock (this.Output)
-                {
-                    return this.Printed.ToString().Contains("relay 2 open for 100 ms");
-                }
-            }));
+            Assert.True(this.ReaderPrints("relay 2 open for 100 ms"));
         }
     }
 }
