@@ -112,15 +112,15 @@ namespace PRN0N1117
             if (this.Timer1 == null)
             {
                 this.Timer1 = new Threading.Timer(0, 30);
-                this.Timer1.Tick += new EventHandler<Threading.TimerEventArgs>(Timer1_Tick);
-                this.Timer1.Finished += new EventHandler(Timer1_Finished);
+                this.Timer1.Tick += this.Timer1_Tick;
+                this.Timer1.Finished += this.Timer1_Finished;
                 this.Timer1.Start();
             }
             if (this.Timer2 == null)
             {
                 this.Timer2 = new Threading.Timer(0, 1000);
-                this.Timer2.Tick += new EventHandler<Threading.TimerEventArgs>(Timer2_Tick);
-                this.Timer2.Finished += new EventHandler(Timer2_Finished);
+                this.Timer2.Tick += this.Timer2_Tick;
+                this.Timer2.Finished += this.Timer2_Finished;
                 this.Timer2.Start();
             }
         }

@@ -69,11 +69,11 @@ namespace PRN0N1117.Packet
             // The checksum is a 16-bit sum of identifier, both length bytes, the confirmation and
             // the parameters. Header and address are not included. Example: id 2, length 3,
             // confirmation 0 gives 5, written as 00 05.
-            ushort checksum = (ushort)(this.Identifier + (ushort)(length >> 8) + (byte)length + this.Confirmation);
+            ushort checksum = (ushort)(this.Identifier + (length >> 8) + (byte)length + this.Confirmation);
             for (int i = 0; this.Parameters != null && i < this.Parameters.Length; i++)
             {
                 list.Add(this.Parameters[i]);
-                checksum += (ushort)this.Parameters[i];
+                checksum += this.Parameters[i];
             }
             list.Add((byte)(checksum >> 8));
             list.Add((byte)checksum);
@@ -105,7 +105,7 @@ namespace PRN0N1117.Packet
                     Buffer[2]
                 }, 0);
                 byte identifier = Buffer[6];
-                uint length = (uint)BitConverter.ToUInt16(new byte[]
+                uint length = BitConverter.ToUInt16(new byte[]
                 {
                     Buffer[8],
                     Buffer[7]
@@ -114,7 +114,7 @@ namespace PRN0N1117.Packet
                 byte[] parameters = null;
                 // A length below 3 wraps around as unsigned, and the loop then runs out of bounds
                 // and lands in the catch.
-                for (int i = 0; i < (long)((ulong)(length - 3u)); i++)
+                for (int i = 0; i < length - 3u; i++)
                 {
                     parameters = ((parameters == null) ? new byte[0] : parameters);
                     Array.Resize<byte>(ref parameters, parameters.Length + 1);

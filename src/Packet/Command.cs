@@ -63,11 +63,11 @@ namespace PRN0N1117.Packet
             list.Add((byte)(length >> 8));
             list.Add((byte)length);
             list.Add(this.Instruction);
-            ushort checksum = (ushort)(this.Identifier + (ushort)(length >> 8) + (byte)length + this.Instruction);
+            ushort checksum = (ushort)(this.Identifier + (length >> 8) + (byte)length + this.Instruction);
             for (int i = 0; this.Parameters != null && i < this.Parameters.Length; i++)
             {
                 list.Add(this.Parameters[i]);
-                checksum += (ushort)this.Parameters[i];
+                checksum += this.Parameters[i];
             }
             list.Add((byte)(checksum >> 8));
             list.Add((byte)checksum);

@@ -56,11 +56,11 @@ namespace PRN0N1117.Packet
             ushort length = (ushort)(((this.Values == null) ? 0 : this.Values.Length) + 2);
             list.Add((byte)(length >> 8));
             list.Add((byte)length);
-            ushort checksum = (ushort)(this.Identifier + (ushort)(length >> 8) + (byte)length);
+            ushort checksum = (ushort)(this.Identifier + (length >> 8) + (byte)length);
             for (int i = 0; this.Values != null && i < this.Values.Length; i++)
             {
                 list.Add(this.Values[i]);
-                checksum += (ushort)this.Values[i];
+                checksum += this.Values[i];
             }
             list.Add((byte)(checksum >> 8));
             list.Add((byte)checksum);
@@ -89,13 +89,13 @@ namespace PRN0N1117.Packet
                     Buffer[2]
                 }, 0);
                 byte identifier = Buffer[6];
-                uint length = (uint)BitConverter.ToUInt16(new byte[]
+                uint length = BitConverter.ToUInt16(new byte[]
                 {
                     Buffer[8],
                     Buffer[7]
                 }, 0);
                 byte[] values = null;
-                for (int i = 0; i < (long)((ulong)(length - 2u)); i++)
+                for (int i = 0; i < length - 2u; i++)
                 {
                     values = ((values == null) ? new byte[0] : values);
                     Array.Resize<byte>(ref values, values.Length + 1);

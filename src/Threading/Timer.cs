@@ -141,7 +141,7 @@ namespace PRN0N1117.Threading
             }
             Stopwatch stopwatch = new Stopwatch();
             stopwatch.Start();
-            while (this.Delay > 0 && !this.Stoped && stopwatch.Elapsed.TotalMilliseconds < (double)this.Delay)
+            while (this.Delay > 0 && !this.Stoped && stopwatch.Elapsed.TotalMilliseconds < this.Delay)
             {
                 Thread.Sleep(1);
             }
@@ -163,7 +163,7 @@ namespace PRN0N1117.Threading
                     }
                     stopwatch.Reset();
                     stopwatch.Start();
-                    while (this.Interval > 0 && !this.Stoped && stopwatch.Elapsed.TotalMilliseconds < (double)this.Interval)
+                    while (this.Interval > 0 && !this.Stoped && stopwatch.Elapsed.TotalMilliseconds < this.Interval)
                     {
                         Thread.Sleep(1);
                     }

@@ -45,7 +45,7 @@ namespace PRN0N1117.Port.Serial
                 SerialPort.ReadTimeout = 10;
                 Buffer = null;
                 // The modulo 10000 means a TimeOut of 10000 or more never expires by time.
-                while (stopwatch.Elapsed.TotalMilliseconds % 10000.0 < (double)TimeOut)
+                while (stopwatch.Elapsed.TotalMilliseconds % 10000.0 < TimeOut)
                 {
                     while (SerialPort.BytesToRead > 0)
                     {
@@ -96,7 +96,7 @@ namespace PRN0N1117.Port.Serial
                 stopwatch.Start();
                 SerialPort.ReadTimeout = 10;
                 Buffer = null;
-                while (stopwatch.Elapsed.TotalMilliseconds % 10000.0 < (double)TimeOut)
+                while (stopwatch.Elapsed.TotalMilliseconds % 10000.0 < TimeOut)
                 {
                     while (SerialPort.BytesToRead > 0)
                     {
