@@ -18,11 +18,10 @@ namespace PRN0N1117
         /// </summary>
         public static bool Copy(string Destination, string Source)
         {
-            bool result;
             if (!System.IO.File.Exists(Destination) && System.IO.File.Exists(Source))
             {
                 System.IO.File.Copy(Source, Destination);
-                result = true;
+                return true;
             }
             else
             {
@@ -36,9 +35,8 @@ namespace PRN0N1117
                     // value cannot contain a quote character.
                     list2.Add("INSERT INTO Cards VALUES ('" + Card.Base64Encode(list[i]) + "')");
                 }
-                result = Card.ExecuteNoneQuery(Destination, list2);
+                return Card.ExecuteNoneQuery(Destination, list2);
             }
-            return result;
         }
 
         /// <summary>
@@ -62,7 +60,6 @@ namespace PRN0N1117
         public static List<string> GetList(string FileName)
         {
             DataTable dataTable = Card.ExecuteQuery(FileName, "SELECT * FROM Cards");
-            List<string> result;
             if (dataTable != null)
             {
                 if (dataTable.Rows.Count > 0)
@@ -74,12 +71,10 @@ namespace PRN0N1117
                         // rather than failing the whole list.
                         list.Add(Card.Base64Decode(dataTable.Rows[i].Field<string>("Id")));
                     }
-                    result = list;
-                    return result;
+                    return list;
                 }
             }
-            result = null;
-            return result;
+            return null;
         }
 
         private static string GetConnection(string FileName)
@@ -93,7 +88,6 @@ namespace PRN0N1117
         /// </summary>
         private static DataTable ExecuteQuery(string FileName, string CommandText)
         {
-            DataTable result;
             using (OleDbConnection oleDbConnection = new OleDbConnection(Card.GetConnection(FileName)))
             {
                 try
@@ -106,11 +100,11 @@ namespace PRN0N1117
                         oleDbCommand.CommandType = System.Data.CommandType.Text;
                         new OleDbDataAdapter(oleDbCommand).Fill(dataTable);
                     }
-                    result = dataTable;
+                    return dataTable;
                 }
                 catch
                 {
-                    result = null;
+                    return null;
                 }
                 finally
                 {
@@ -124,7 +118,6 @@ namespace PRN0N1117
                     }
                 }
             }
-            return result;
         }
 
         /// <summary>
@@ -133,7 +126,6 @@ namespace PRN0N1117
         /// </summary>
         private static bool ExecuteNoneQuery(string FileName, List<string> Commands)
         {
-            bool result;
             using (OleDbConnection oleDbConnection = new OleDbConnection(Card.GetConnection(FileName)))
             {
                 try
@@ -148,11 +140,11 @@ namespace PRN0N1117
                             oleDbCommand.ExecuteNonQuery();
                         }
                     }
-                    result = true;
+                    return true;
                 }
                 catch
                 {
-                    result = false;
+                    return false;
                 }
                 finally
                 {
@@ -163,7 +155,6 @@ namespace PRN0N1117
                     }
                 }
             }
-            return result;
         }
 
         /// <summary>
@@ -172,19 +163,16 @@ namespace PRN0N1117
         /// </summary>
         private static string Base64Encode(string Data)
         {
-            string result;
             try
             {
                 byte[] array = new byte[Data.Length];
                 array = UTF8Encoding.UTF8.GetBytes(Data);
-                result = Convert.ToBase64String(array);
-                return result;
+                return Convert.ToBase64String(array);
             }
             catch
             {
             }
-            result = "";
-            return result;
+            return "";
         }
 
         /// <summary>
@@ -192,7 +180,6 @@ namespace PRN0N1117
         /// </summary>
         private static string Base64Decode(string Data)
         {
-            string result;
             try
             {
                 UTF8Encoding uTF8Encoding = new UTF8Encoding();
@@ -201,14 +188,12 @@ namespace PRN0N1117
                 int charCount = decoder.GetCharCount(bytes, 0, bytes.Length);
                 char[] array = new char[charCount];
                 decoder.GetChars(bytes, 0, bytes.Length, array, 0);
-                result = new string(array);
-                return result;
+                return new string(array);
             }
             catch
             {
             }
-            result = "";
-            return result;
+            return "";
         }
     }
 }

@@ -9,18 +9,16 @@ namespace PRN0N1117
         public static bool UploadCard(string Port, int BaudRate, out string Number)
         {
             Command.UpCard upCard = new Command.UpCard();
-            bool result;
             if (upCard.Execute(Port, BaudRate))
             {
                 Number = upCard.Number;
-                result = true;
+                return true;
             }
             else
             {
                 Number = null;
-                result = false;
+                return false;
             }
-            return result;
         }
 
         /// <summary>
@@ -29,16 +27,7 @@ namespace PRN0N1117
         public static bool Open(string Port, int BaudRate, byte Relay, ushort Delay)
         {
             Command.Open open = new Command.Open(Relay, Delay);
-            bool result;
-            if (open.Execute(Port, BaudRate))
-            {
-                result = true;
-            }
-            else
-            {
-                result = false;
-            }
-            return result;
+            return open.Execute(Port, BaudRate);
         }
     }
 }

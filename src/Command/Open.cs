@@ -31,7 +31,6 @@ namespace PRN0N1117.Command
         public bool Execute(string Port, int BaudRate)
         {
             SerialPort serialPort = null;
-            bool result;
             try
             {
                 serialPort = new SerialPort(Port, BaudRate);
@@ -49,7 +48,7 @@ namespace PRN0N1117.Command
                 command.ToArray(out Buffer);
                 if (!PRN0N1117.Port.Serial.Helper.Write(serialPort, 2000, Buffer))
                 {
-                    result = false;
+                    return false;
                 }
                 else
                 {
@@ -58,52 +57,51 @@ namespace PRN0N1117.Command
                     // parameters.
                     if (!PRN0N1117.Port.Serial.Helper.Read(serialPort, 2000, 12, out response))
                     {
-                        result = false;
+                        return false;
                     }
                     else
                     {
                         if (response == null)
                         {
-                            result = false;
+                            return false;
                         }
                         else
                         {
                             Acknowledge acknowledge;
                             if (!Acknowledge.Parse(response, out acknowledge))
                             {
-                                result = false;
+                                return false;
                             }
                             else
                             {
                                 if (acknowledge == null)
                                 {
-                                    result = false;
+                                    return false;
                                 }
                                 else if (!(acknowledge.Header == Defination.Header))
                                 {
-                                    result = false;
+                                    return false;
                                 }
                                 else if (!(acknowledge.Address == Defination.Address))
                                 {
-                                    result = false;
+                                    return false;
                                 }
                                 else if (!(acknowledge.Identifier == Identifier.Acknowledge))
                                 {
-                                    result = false;
+                                    return false;
                                 }
                                 else if (!(acknowledge.Confirmation == Confirmation.CommadExecutionComplete))
                                 {
-                                    result = false;
+                                    return false;
                                 }
                                 else
                                 {
-                                    result = true;
+                                    return true;
                                 }
                             }
                         }
                     }
                 }
-                return result;
             }
             catch (Exception ex)
             {
@@ -117,8 +115,7 @@ namespace PRN0N1117.Command
                 }
                 serialPort = null;
             }
-            result = false;
-            return result;
+            return false;
         }
     }
 }

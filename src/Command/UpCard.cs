@@ -42,7 +42,6 @@ namespace PRN0N1117.Command
         public bool Execute(string Port, int BaudRate)
         {
             SerialPort serialPort = null;
-            bool result;
             try
             {
                 serialPort = new SerialPort(Port, BaudRate);
@@ -52,7 +51,7 @@ namespace PRN0N1117.Command
                 command.ToArray(out Buffer);
                 if (!PRN0N1117.Port.Serial.Helper.Write(serialPort, 2000, Buffer))
                 {
-                    result = false;
+                    return false;
                 }
                 else
                 {
@@ -61,81 +60,81 @@ namespace PRN0N1117.Command
                     // up to 2 s for the data frame.
                     if (!PRN0N1117.Port.Serial.Helper.Read(serialPort, 2000, 12, out response))
                     {
-                        result = false;
+                        return false;
                     }
                     else
                     {
                         if (response == null)
                         {
-                            result = false;
+                            return false;
                         }
                         else
                         {
                             Acknowledge acknowledge;
                             if (!Acknowledge.Parse(response, out acknowledge))
                             {
-                                result = false;
+                                return false;
                             }
                             else
                             {
                                 if (acknowledge == null)
                                 {
-                                    result = false;
+                                    return false;
                                 }
                                 else if (!(acknowledge.Header == Defination.Header))
                                 {
-                                    result = false;
+                                    return false;
                                 }
                                 else if (!(acknowledge.Address == Defination.Address))
                                 {
-                                    result = false;
+                                    return false;
                                 }
                                 else if (!(acknowledge.Identifier == Identifier.Acknowledge))
                                 {
-                                    result = false;
+                                    return false;
                                 }
                                 else if (!(acknowledge.Confirmation == Confirmation.ReadyToTransfer))
                                 {
-                                    result = false;
+                                    return false;
                                 }
                                 else if (!PRN0N1117.Port.Serial.Helper.Read(serialPort, 2000, 23, out response))
                                 {
-                                    result = false;
+                                    return false;
                                 }
                                 else
                                 {
                                     if (response == null)
                                     {
-                                        result = false;
+                                        return false;
                                     }
                                     else
                                     {
                                         PRN0N1117.Packet.Data data;
                                         if (!PRN0N1117.Packet.Data.Parse(response, out data))
                                         {
-                                            result = false;
+                                            return false;
                                         }
                                         else
                                         {
                                             if (data == null)
                                             {
-                                                result = false;
+                                                return false;
                                             }
                                             else if (!(data.Header == Defination.Header))
                                             {
-                                                result = false;
+                                                return false;
                                             }
                                             else if (!(data.Address == Defination.Address))
                                             {
-                                                result = false;
+                                                return false;
                                             }
                                             else if (!(data.Identifier == Identifier.EndOfData))
                                             {
-                                                result = false;
+                                                return false;
                                             }
                                             else if (data.Values == null)
                                             {
-                                                result = false;
+                                                return false;
                                             }
                                             else
                                             {
@@ -148,17 +147,15 @@ namespace PRN0N1117.Command
                                                 {
                                                     this.Number += ((char)data.Values[i]).ToString();
                                                 }
-                                                result = true;
+                                                return true;
                                             }
                                         }
                                     }
-                                    return result;
                                 }
                             }
                         }
                     }
                 }
-                return result;
             }
             catch (Exception ex)
             {
@@ -181,8 +178,7 @@ namespace PRN0N1117.Command
                 }
                 serialPort = null;
             }
-            result = false;
-            return result;
+            return false;
         }
 
         public void Wait()

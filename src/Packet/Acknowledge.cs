@@ -87,7 +87,6 @@ namespace PRN0N1117.Packet
         /// </summary>
         public static bool Parse(byte[] Buffer, out Acknowledge Acknowledge)
         {
-            bool result;
             try
             {
                 // The bytes are swapped because BitConverter on a little-endian machine reads them
@@ -126,12 +125,11 @@ namespace PRN0N1117.Packet
                     Buffer[10 + (int)length - 3]
                 }, 0);
                 Acknowledge = new Acknowledge(header, address, identifier, confirmation, parameters);
-                byte[] collection = null;
-                Acknowledge.ToArray(out collection);
-                if (collection.SequenceEqual(Buffer))
+                byte[] buffer = null;
+                Acknowledge.ToArray(out buffer);
+                if (buffer.SequenceEqual(Buffer))
                 {
-                    result = true;
-                    return result;
+                    return true;
                 }
             }
             catch (Exception ex)
@@ -139,8 +137,7 @@ namespace PRN0N1117.Packet
                 Console.WriteLine(ex.Message);
             }
             Acknowledge = null;
-            result = false;
-            return result;
+            return false;
         }
 
         public override string ToString()

@@ -73,7 +73,6 @@ namespace PRN0N1117.Packet
         /// </summary>
         public static bool Parse(byte[] Buffer, out Data Data)
         {
-            bool result;
             try
             {
                 ushort header = BitConverter.ToUInt16(new byte[]
@@ -109,11 +108,9 @@ namespace PRN0N1117.Packet
                 Data = new Data(header, address, identifier, values);
                 byte[] buffer = null;
                 Data.ToArray(out buffer);
-                string text = string.Join(",", buffer);
                 if (buffer.SequenceEqual(Buffer))
                 {
-                    result = true;
-                    return result;
+                    return true;
                 }
             }
             catch (Exception ex)
@@ -121,8 +118,7 @@ namespace PRN0N1117.Packet
                 Console.WriteLine(ex.Message);
             }
             Data = null;
-            result = false;
-            return result;
+            return false;
         }
 
         public override string ToString()

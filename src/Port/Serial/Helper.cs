@@ -13,7 +13,6 @@ namespace PRN0N1117.Port.Serial
         /// </summary>
         public static bool Write(SerialPort SerialPort, int TimeOut, byte[] Buffer)
         {
-            bool result;
             try
             {
                 SerialPort.WriteTimeout = TimeOut;
@@ -21,14 +20,13 @@ namespace PRN0N1117.Port.Serial
                 while (SerialPort.BytesToWrite > 0)
                 {
                 }
-                result = true;
+                return true;
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
-                result = false;
+                return false;
             }
-            return result;
         }
 
         /// <summary>
@@ -37,7 +35,6 @@ namespace PRN0N1117.Port.Serial
         /// </summary>
         public static bool Read(SerialPort SerialPort, int TimeOut, int Length, out byte[] Buffer)
         {
-            bool result;
             try
             {
                 Stopwatch stopwatch = new Stopwatch();
@@ -68,19 +65,16 @@ namespace PRN0N1117.Port.Serial
                 if (Length > 0)
                 {
                     Buffer = null;
-                    result = false;
-                    return result;
+                    return false;
                 }
-                result = true;
-                return result;
+                return true;
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
             }
             Buffer = null;
-            result = false;
-            return result;
+            return false;
         }
 
         /// <summary>
@@ -89,7 +83,6 @@ namespace PRN0N1117.Port.Serial
         /// </summary>
         public static bool Read(SerialPort SerialPort, int TimeOut, out byte[] Buffer)
         {
-            bool result;
             try
             {
                 Stopwatch stopwatch = new Stopwatch();
@@ -107,16 +100,14 @@ namespace PRN0N1117.Port.Serial
                     Thread.Sleep(1);
                 }
                 stopwatch.Stop();
-                result = true;
-                return result;
+                return true;
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
             }
             Buffer = null;
-            result = false;
-            return result;
+            return false;
         }
     }
 }
