@@ -19,6 +19,8 @@ namespace Reader
 
         private ConcurrentQueue<string> Cards = new ConcurrentQueue<string>();
 
+        private volatile bool Closed;
+
         public CardReader(string PortName, TextWriter Output)
         {
             this.Output = Output;
@@ -39,6 +41,7 @@ namespace Reader
 
         public void Dispose()
         {
+            this.Closed = true;
             this.Port.Close();
         }
 
@@ -52,7 +55,7 @@ namespace Reader
                     this.Answer(head[6], this.Read(head[7] << 8 | head[8]));
                 }
             }
-            catch (Exception) when (!this.Port.IsOpen)
+            catch (Exception) when (this.Closed)
             {
                 // Dispose closed the port.
             }
