@@ -28,14 +28,14 @@ namespace PRN0N1117
                 // GetList returns null for an empty or unreadable source, and the loop condition
                 // then runs zero times, so an empty command list is executed.
                 List<string> list = Card.GetList(Source);
-                List<string> list2 = new List<string>();
+                List<string> commands = new List<string>();
                 for (int i = 0; list != null && i < list.Count; i++)
                 {
                     // Base64 output holds only letters, digits, '+', '/' and '=', so the quoted
                     // value cannot contain a quote character.
-                    list2.Add("INSERT INTO Cards VALUES ('" + Card.Base64Encode(list[i]) + "')");
+                    commands.Add("INSERT INTO Cards VALUES ('" + Card.Base64Encode(list[i]) + "')");
                 }
-                return Card.ExecuteNoneQuery(Destination, list2);
+                return Card.ExecuteNoneQuery(Destination, commands);
             }
         }
 
@@ -182,8 +182,8 @@ namespace PRN0N1117
         {
             try
             {
-                UTF8Encoding uTF8Encoding = new UTF8Encoding();
-                Decoder decoder = uTF8Encoding.GetDecoder();
+                UTF8Encoding encoding = new UTF8Encoding();
+                Decoder decoder = encoding.GetDecoder();
                 byte[] bytes = Convert.FromBase64String(Data);
                 int charCount = decoder.GetCharCount(bytes, 0, bytes.Length);
                 char[] array = new char[charCount];

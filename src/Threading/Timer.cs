@@ -146,7 +146,7 @@ namespace PRN0N1117.Threading
                 Thread.Sleep(1);
             }
             stopwatch.Stop();
-            long num = 1L;
+            long step = 1L;
             while (!this.Stoped)
             {
                 if (this.Paused)
@@ -159,7 +159,7 @@ namespace PRN0N1117.Threading
                     {
                         // Tick runs on this thread, so a slow handler, such as a 2 s serial
                         // timeout, delays every following tick.
-                        this.Tick(this, new TimerEventArgs(num));
+                        this.Tick(this, new TimerEventArgs(step));
                     }
                     stopwatch.Reset();
                     stopwatch.Start();
@@ -168,10 +168,10 @@ namespace PRN0N1117.Threading
                         Thread.Sleep(1);
                     }
                     stopwatch.Stop();
-                    num += 1L;
-                    // num counts ticks starting at 1. With Count 3, the loop breaks after the
+                    step += 1L;
+                    // step counts ticks starting at 1. With Count 3, the loop breaks after the
                     // third tick.
-                    if (this.Count > 0L && num > this.Count)
+                    if (this.Count > 0L && step > this.Count)
                     {
                         break;
                     }
