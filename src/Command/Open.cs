@@ -78,19 +78,19 @@ namespace PRN0N1117.Command
                                 {
                                     return false;
                                 }
-                                else if (!(acknowledge.Header == Defination.Header))
+                                else if (acknowledge.Header != Defination.Header)
                                 {
                                     return false;
                                 }
-                                else if (!(acknowledge.Address == Defination.Address))
+                                else if (acknowledge.Address != Defination.Address)
                                 {
                                     return false;
                                 }
-                                else if (!(acknowledge.Identifier == Identifier.Acknowledge))
+                                else if (acknowledge.Identifier != Identifier.Acknowledge)
                                 {
                                     return false;
                                 }
-                                else if (!(acknowledge.Confirmation == Confirmation.CommadExecutionComplete))
+                                else if (acknowledge.Confirmation != Confirmation.CommadExecutionComplete)
                                 {
                                     return false;
                                 }

@@ -81,19 +81,19 @@ namespace PRN0N1117.Command
                                 {
                                     return false;
                                 }
-                                else if (!(acknowledge.Header == Defination.Header))
+                                else if (acknowledge.Header != Defination.Header)
                                 {
                                     return false;
                                 }
-                                else if (!(acknowledge.Address == Defination.Address))
+                                else if (acknowledge.Address != Defination.Address)
                                 {
                                     return false;
                                 }
-                                else if (!(acknowledge.Identifier == Identifier.Acknowledge))
+                                else if (acknowledge.Identifier != Identifier.Acknowledge)
                                 {
                                     return false;
                                 }
-                                else if (!(acknowledge.Confirmation == Confirmation.ReadyToTransfer))
+                                else if (acknowledge.Confirmation != Confirmation.ReadyToTransfer)
                                 {
                                     return false;
                                 }
@@ -120,15 +120,15 @@ namespace PRN0N1117.Command
                                             {
                                                 return false;
                                             }
-                                            else if (!(data.Header == Defination.Header))
+                                            else if (data.Header != Defination.Header)
                                             {
                                                 return false;
                                             }
-                                            else if (!(data.Address == Defination.Address))
+                                            else if (data.Address != Defination.Address)
                                             {
                                                 return false;
                                             }
-                                            else if (!(data.Identifier == Identifier.EndOfData))
+                                            else if (data.Identifier != Identifier.EndOfData)
                                             {
                                                 return false;
                                             }
